@@ -21,7 +21,7 @@ public class CRCUtils_Test : MonoBehaviour
     /// <summary>
     /// The CRC expected for empty content.
     /// </summary>
-    private const UInt32 EmptyContentCRC = 2;
+    private const UInt32 EmptyContentCRC = 0;
 
     /// <summary>
     /// The CRC generated for the "TestString" when it has been processed in a manner that includes its current case.

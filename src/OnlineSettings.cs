@@ -29,6 +29,9 @@ public class OnlineSettings : MonoSingleton<OnlineSettings>
 
     public float CheckSettingsInterval = 10.0f;
 
+    public string SettingsUrl = "http://settings.example/fish/settings.json";
+    public string ConnectionCheckUrl = "http://google.com";
+
     /// <summary>
     /// Initial values match the fallbacks used in Start.
     /// </summary>
@@ -146,7 +149,7 @@ public class OnlineSettings : MonoSingleton<OnlineSettings>
     /// </summary>
     IEnumerator CheckStatusOnce()
     {
-        string url = "http://settings.example/fish/settings.json";
+        string url = SettingsUrl;
         WWW www = new WWW(url);
         yield return www;
 
@@ -160,7 +163,7 @@ public class OnlineSettings : MonoSingleton<OnlineSettings>
         }
 
         // Check internet
-        url = "http://google.com";
+        url = ConnectionCheckUrl;
         www = new WWW(url);
         yield return www;
 
