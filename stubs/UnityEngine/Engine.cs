@@ -139,9 +139,10 @@ namespace UnityEngine
                 if (c.awoken)
                     Send(c, "OnDestroy");
                 c.destroyed = true;
-                components.Remove(c);
+                // By reference: a script may override Equals (FishAI3D compares FishIDs).
+                components.RemoveAll(x => ReferenceEquals(x, c));
                 if (!(c is Transform))
-                    c.gameObject.components.Remove(c);
+                    c.gameObject.components.RemoveAll(x => ReferenceEquals(x, c));
                 foreach (Coroutine routine in coroutines)
                     if (ReferenceEquals(routine.owner, c))
                         routine.done = true;

@@ -67,6 +67,19 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
+        public static Object FindObjectOfType(Type type, bool includeInactive = false)
+        {
+            foreach (Component c in Engine.components)
+                if (!c.destroyed && type.IsInstanceOfType(c) && (includeInactive || c.gameObject.activeInHierarchy))
+                    return c;
+            return null;
+        }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return (T)FindObjectOfType(typeof(T));
+        }
+
         public static Object Instantiate(Object original)
         {
             return Engine.Clone(original);
