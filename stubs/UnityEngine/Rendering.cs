@@ -101,7 +101,7 @@ namespace UnityEngine
         {
             byte[] head = new byte[24];
             using (FileStream stream = File.OpenRead(file))
-                stream.Read(head, 0, head.Length);
+                stream.ReadAtLeast(head, head.Length, false);
             // A PNG gives its size in the IHDR chunk; any other image is taken as 1x1.
             bool png = head[1] == 'P' && head[2] == 'N' && head[3] == 'G';
             return png ? new Texture2D(BigEndian(head, 16), BigEndian(head, 20)) : new Texture2D(1, 1);
