@@ -45,6 +45,8 @@ public abstract class SceneTest : IDisposable
     protected static void Load(bool freeVersion = true)
     {
         MainScene.Load(freeVersion, SettingsServer.Url);
+        // The exit's double tap quits by killing the process: here it does nothing.
+        Player.SetField(UnityEngine.Object.FindObjectOfType<ExitGame>(), "m_OnClick", new Button.ButtonClickedEvent());
         Player.Step();
     }
 

@@ -59,6 +59,12 @@ namespace UnityEngine
         {
             timeSinceLevelLoad = 0;
         }
+
+        internal static void Restart()
+        {
+            time = deltaTime = timeSinceLevelLoad = 0;
+            frameCount = 0;
+        }
     }
 
     /// <summary>
