@@ -17,6 +17,8 @@ public class ParentalGateAction : MonoBehaviour {
 	{
 		switch (Action) {
 		case ActionType.ChangeMenu:
+			// The gate is closed first: a change asked with a dialogue open only closes it.
+			MonoSingleton<MenuManager>.Instance.ExitDialogue(true);
 			MonoSingleton<MenuManager>.Instance.ChangeMenu(ActionObject);
 			break;
         case ActionType.ShowDialogue:
