@@ -126,7 +126,9 @@ public static class MainScene
         Color[] fishColours = { Color.red, Color.yellow, Color.green, Color.cyan, Color.magenta, Color.blue, Color.white, Color.grey };
         itemSelectors.FishSelector = MakeList<FishItemSelect>(selectors.transform, "Fish", ItemSelectHelper.ItemType.Fish, true, 2, 8, lockedAction, (item, i) =>
         {
-            item.AddComponent<FishAI3D>().FishID = i;
+            FishAI3D fish = item.AddComponent<FishAI3D>();
+            fish.FishID = i;
+            fish.rotateSpeed = 90;
             Art(item, fishColours[i]);
         });
         itemSelectors.ParticleSelector = MakeList<ParticleItemSelect>(selectors.transform, "Particles", ItemSelectHelper.ItemType.Particles, false, 2, 4, lockedAction, (item, i) =>
