@@ -41,15 +41,14 @@ public class AutoStretchSprite : MonoBehaviour
 		// Scale our width/height by the targeted camera world space dimensions... 
         Vector3 targetScale = new Vector3(1f, 1f, 1f);
         if (keepAspect) {
-            Vector2 aspect = new Vector2(width / height, height / width);
-            // The axis needing the larger stretch gets an exact fit, and the other axis is derived
-            // from it through the sprite aspect.
+            // The axis needing the larger stretch gets an exact fit, and the other axis takes the
+            // same scale, so the sprite keeps its proportions.
             if (worldScreenWidth / width > worldScreenHeight / height) {
                 targetScale.x = worldScreenWidth / width;
-                targetScale.y = targetScale.x * aspect.y;
+                targetScale.y = targetScale.x;
             } else {
                 targetScale.y = worldScreenHeight / height;
-                targetScale.x = targetScale.y * aspect.x;
+                targetScale.x = targetScale.y;
             }
         } else {
             // A 4x2 sprite on a 17.78x10 view scales to about 4.44 by 5.
