@@ -73,5 +73,6 @@ public class Fader : MonoBehaviour
             yield return null;
             t += Time.deltaTime / aTime;
         }
+        canvas.SetAlpha(aValue);
     }
 }
