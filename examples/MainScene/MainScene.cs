@@ -112,7 +112,8 @@ public static class MainScene
         menuManager.ExitMenu = exitMenu;
         menuManager.ExitFromMenu = mainMenu;
         menuManager.FishSelectMenu = fishMenu;
-        menuManager.LockedDialog = lockedMenu;
+        // The full edition has nothing locked, so no locked pop-up.
+        menuManager.LockedDialog = freeVersion ? lockedMenu : null;
 
         ParentalGateAction lockedAction = GateAction("Locked Action", ParentalGateAction.ActionType.ShowDialogue, lockedMenu);
         ParentalGateAction buyAction = GateAction("Buy Action", ParentalGateAction.ActionType.OpenBuy, null);
