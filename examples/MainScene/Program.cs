@@ -13,7 +13,7 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
-    const string Usage = @"options: [--full] [--prefs DIR] [--server URL] [--platform NAME]
+    const string Usage = @"options: [--full] [--prefs DIR] [--server URL] [--platform NAME] [--test-language CODE]
 commands, one a line:
   wait S                  run S seconds of frames
   press PATH              tap the Button (or Toggle) at PATH
@@ -32,6 +32,7 @@ commands, one a line:
         bool free = true;
         string prefs = Path.Combine(Environment.CurrentDirectory, "prefs");
         string server = "http://127.0.0.1:8080/";
+        string language = null;
         for (int i = 0; i < args.Length; i++)
         {
             switch (args[i])
@@ -40,12 +41,19 @@ commands, one a line:
                 case "--prefs": prefs = args[++i]; break;
                 case "--server": server = args[++i].TrimEnd('/') + "/"; break;
                 case "--platform": Player.Platform = Enum.Parse<RuntimePlatform>(args[++i], true); break;
+                case "--test-language": language = args[++i]; break;
                 default: Console.WriteLine(Usage); return 2;
             }
         }
 
         Player.SetPrefsFolder(prefs);
         MainScene.Load(free, server);
+        if (language != null)
+        {
+            // GameSettings' inspector fields, read in its Start.
+            GameSettings.Instance.enableTestLanguage = true;
+            GameSettings.Instance.testLanguage = Enum.Parse<LanguageCode>(language, true);
+        }
         Player.Step();
 
         string line;
