@@ -12,8 +12,6 @@ public static class ZPlayerPrefs
     static readonly byte[] IV = SHA256.HashData(Encoding.UTF8.GetBytes("IV:" + Passphrase)).AsSpan(0, 16).ToArray();
 
     public static bool HasKey(string key) => PlayerPrefs.HasKey(Encrypt(key));
-    public static void DeleteKey(string key) { PlayerPrefs.DeleteKey(Encrypt(key)); }
-    public static void Save() { PlayerPrefs.Save(); }
 
     public static void SetString(string key, string value) { PlayerPrefs.SetString(Encrypt(key), Encrypt(value ?? "")); }
 

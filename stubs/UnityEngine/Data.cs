@@ -30,17 +30,11 @@ namespace UnityEngine
         public static void DeleteAll() { values.Clear(); }
 
         public static void SetInt(string key, int value) { values[key] = JsonSerializer.SerializeToElement(value); }
-        public static void SetFloat(string key, float value) { values[key] = JsonSerializer.SerializeToElement(value); }
         public static void SetString(string key, string value) { values[key] = JsonSerializer.SerializeToElement(value); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number && e.TryGetInt32(out int v) ? v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0)
-        {
-            return values.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetSingle() : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -69,10 +63,6 @@ namespace UnityEngine
             return JsonSerializer.Deserialize<T>(json, options);
         }
 
-        public static string ToJson(object obj)
-        {
-            return JsonSerializer.Serialize(obj, obj.GetType(), options);
-        }
     }
 
     /// <summary>
@@ -118,7 +108,6 @@ namespace UnityEngine
         public TextAsset() : this(string.Empty) { }
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes { get { return System.Text.Encoding.UTF8.GetBytes(text); } }
     }
 
     /// <summary>
@@ -127,7 +116,7 @@ namespace UnityEngine
     /// </summary>
     public static class Resources
     {
-        public static string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+        static readonly string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
         static readonly string[] textExtensions = { ".txt", ".json", ".xml", ".csv", ".bytes", ".html", ".md" };
 
         public static Object Load(string path)
@@ -176,7 +165,6 @@ namespace UnityEngine
         }
 
         public bool isDone { get { return Time.frameCount >= doneFrame; } }
-        public float progress { get { return isDone ? 1 : 0; } }
         public bool allowSceneActivation { get; set; } = true;
     }
 }
@@ -192,8 +180,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         internal static readonly List<int> loaded = new List<int>();
-
-        public static int sceneCount { get { return loaded.Count + 1; } }
 
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
         {

@@ -60,13 +60,6 @@ namespace UnityEngine
             Engine.pendingDestroy.Add(obj);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj) || obj is Transform)
-                return;
-            Engine.DestroyNow(obj);
-        }
-
         public static Object FindObjectOfType(Type type, bool includeInactive = false)
         {
             foreach (Component c in Engine.components)
@@ -90,12 +83,6 @@ namespace UnityEngine
             return (T)Engine.Clone(original);
         }
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            T clone = (T)Engine.Clone(original);
-            (clone is Component c ? c.gameObject : clone as GameObject).transform.SetParent(parent, false);
-            return clone;
-        }
     }
 
     public sealed class GameObject : Object
@@ -123,7 +110,6 @@ namespace UnityEngine
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool activeSelf { get { return active; } }
 
         public bool activeInHierarchy
@@ -182,20 +168,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T GetComponentInChildren<T>()
-        {
-            T found = GetComponent<T>();
-            if (found != null)
-                return found;
-            foreach (Transform child in transform.children)
-            {
-                found = child.gameObject.GetComponentInChildren<T>();
-                if (found != null)
-                    return found;
-            }
-            return default(T);
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -243,7 +215,6 @@ namespace UnityEngine
         public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
         public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
         public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-        public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
     }
 
     public class Behaviour : Component
@@ -266,7 +237,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return enabledField && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -288,23 +258,6 @@ namespace UnityEngine
             return coroutine;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-                routine.done = true;
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine c in Engine.coroutines)
-                if (ReferenceEquals(c.owner, this))
-                    c.done = true;
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 
     public class Transform : Component, IEnumerable
@@ -422,10 +375,6 @@ namespace UnityEngine
             get { return localRotationField.eulerAngles; }
             set { localRotationField = Quaternion.Euler(value); }
         }
-
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Vector3 TransformPoint(Vector3 point)
         {

@@ -12,7 +12,6 @@ namespace UnityEngine
     /// </summary>
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
@@ -36,24 +35,10 @@ namespace UnityEngine
                 origin.z + position.z);
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 origin = transform.position;
-            return new Vector3(
-                ((position.x - origin.x) / (2 * orthographicSize * aspect) + 0.5f) * Screen.width,
-                ((position.y - origin.y) / (2 * orthographicSize) + 0.5f) * Screen.height,
-                position.z - origin.z);
-        }
     }
 
     public class Material : Object
     {
-        public Material(Material source)
-        {
-            color = source.color;
-            name = source.name;
-        }
-
         internal Material() { }
 
         public Color color { get; set; } = Color.white;
@@ -115,14 +100,14 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public float pixelsPerUnit { get; private set; }
+        Rect rect;
+        float pixelsPerUnit;
+
         public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0)); } }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
         {
-            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture.name };
+            return new Sprite { rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture.name };
         }
     }
 
@@ -134,9 +119,7 @@ namespace UnityEngine
 
     public class LightmapData
     {
-        public Texture2D lightmapColor { get; set; }
-        public Texture2D lightmapDir { get; set; }
-        public Texture2D lightmapFar { get { return lightmapColor; } set { lightmapColor = value; } }
+        public Texture2D lightmapFar { get; set; }
     }
 
     public static class LightmapSettings
@@ -164,11 +147,9 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+            return new AudioClip { name = name };
         }
     }
 
@@ -178,8 +159,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public float pitch { get; set; } = 1;
-        public float volume { get; set; } = 1;
-        public AudioClip clip { get; set; }
 
         public void PlayOneShot(AudioClip clip)
         {
@@ -187,10 +166,6 @@ namespace UnityEngine
                 "AudioSource.PlayOneShot: {0} pitch {1:0.00}", clip != null ? clip.name : "null", pitch));
         }
 
-        public void Play()
-        {
-            PlayOneShot(clip);
-        }
     }
 
     /// <summary>
@@ -210,7 +185,8 @@ namespace UnityEngine
 
         public readonly List<EmitParams> emitted = new List<EmitParams>();
 
-        public bool isPlaying { get; private set; }
+        // Nothing plays a system here; Emit alone does not.
+        public bool isPlaying { get; }
         public Color startColor { get; set; } = Color.white;
         public int particleCount { get { return emitted.Count; } }
 
@@ -220,9 +196,6 @@ namespace UnityEngine
                 emitted.Add(emitParams);
         }
 
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Clear() { emitted.Clear(); }
     }
 
     public class CanvasRenderer : Component
@@ -236,8 +209,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1;
-        public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     /// <summary>

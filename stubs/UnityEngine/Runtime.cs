@@ -20,17 +20,12 @@ namespace UnityEngine
     public enum KeyCode
     {
         None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Menu = 319, Mouse0 = 323, Mouse1 = 324
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
     }
-
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     /// <summary>
@@ -41,11 +36,8 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = FrameTime;
         public static float timeSinceLevelLoad { get; private set; }
-        public static float unscaledTime { get { return time; } }
         public static int frameCount { get; private set; }
-        public static float timeScale { get; set; } = 1;
 
         internal static void Advance()
         {
@@ -82,13 +74,9 @@ namespace UnityEngine
         public static Vector3 acceleration { get; internal set; } = new Vector3(0, -1, 0);
 
         public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return false; }
-        public static bool GetKey(KeyCode key) { return false; }
         public static bool GetButtonDown(string buttonName) { return buttonName == "Fire1" && fire1; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && fire1; }
 
         public static int touchCount { get { return frameTouches.Count; } }
-        public static Touch[] touches { get { return frameTouches.ToArray(); } }
 
         public static Touch GetTouch(int index)
         {
@@ -107,7 +95,6 @@ namespace UnityEngine
     {
         public static int width { get; internal set; } = 1920;
         public static int height { get; internal set; } = 1080;
-        public static float dpi { get { return 320; } }
     }
 
     public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -117,7 +104,6 @@ namespace UnityEngine
         public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.Android;
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static int targetFrameRate { get; set; } = -1;
         public static event LogCallback logMessageReceived;
 
@@ -127,12 +113,6 @@ namespace UnityEngine
         public static void OpenURL(string url)
         {
             Debug.Log("Application.OpenURL: " + url);
-        }
-
-        public static void Quit()
-        {
-            Debug.Log("Application.Quit");
-            PlayerPrefs.Save();
         }
 
         internal static void Log(string condition, string stackTrace, LogType type)
@@ -153,7 +133,6 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Application.Log(Text(message), string.Empty, LogType.Error); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 
         public static void LogException(Exception exception)
         {
