@@ -234,13 +234,17 @@ namespace UnityEngine
             copy.transform.localPosition = source.transform.localPosition;
             copy.transform.localRotation = source.transform.localRotation;
             copy.transform.localScale = source.transform.localScale;
+            var used = new HashSet<Component>(ReferenceEqualityComparer.Instance);
             foreach (Component c in source.components)
             {
                 if (c is Transform || c.destroyed)
                     continue;
-                Component cc = copy.GetComponent(c.GetType());
-                if (cc == null || map.ContainsKey(cc))
+                // One that RequireComponent has already added is used, once (by reference:
+                // a script may override Equals).
+                Component cc = copy.components.Find(x => x.GetType() == c.GetType() && !used.Contains(x));
+                if (cc == null)
                     cc = copy.AddComponent(c.GetType());
+                used.Add(cc);
                 if (c is Behaviour b)
                     ((Behaviour)cc).enabled = b.enabled;
                 map[c] = cc;
