@@ -136,7 +136,8 @@ public class SelectionTests : SceneTest
         Load();
         Player.Step(3);
         const string gate = "Canvas/Dialogues/ParentalGate";
-        Tap("Fish", 2);
+        // The path reaches the shown twin of item 2, the locked one.
+        Press(Lists + "Fish/Grid/2");
         Assert.True(Find(gate).activeSelf);
         string question = TextAt(gate + "/Question");
         string wrong = Enumerable.Range(0, 3).Select(i => gate + "/Answer" + i).First(p => p != RightAnswerPath());

@@ -292,17 +292,26 @@ namespace UnityEngine
 
         internal static GameObject FindPath(string path)
         {
-            string[] parts = path.Trim('/').Split(new[] { '/' }, 2);
+            string[] parts = path.Trim('/').Split('/');
+            GameObject found = null;
             foreach (GameObject go in objects)
                 if (go.transform.parent == null && go.name == parts[0] && !go.pendingDestroy)
-                {
-                    if (parts.Length == 1)
-                        return go;
-                    Transform found = go.transform.Find(parts[1]);
-                    if (found != null)
-                        return found.gameObject;
-                }
-            return null;
+                    found = Reachable(found, go);
+            for (int i = 1; i < parts.Length && found != null; i++)
+            {
+                GameObject next = null;
+                foreach (Transform child in found.transform)
+                    if (child.gameObject.name == parts[i] && !child.gameObject.pendingDestroy)
+                        next = Reachable(next, child.gameObject);
+                found = next;
+            }
+            return found;
+        }
+
+        // Of two objects of one name, the first, unless only the other is active.
+        static GameObject Reachable(GameObject first, GameObject other)
+        {
+            return first == null || (!first.activeSelf && other.activeSelf) ? other : first;
         }
 
         static void SendAll(string message)
