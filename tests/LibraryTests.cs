@@ -243,10 +243,13 @@ public class LibraryTests : SceneTest
     [Fact]
     public void FailedDevelopmentAssertLogsAndBreaks()
     {
-        HLAssert.True(true, "fish count positive");
+        // The app's own build checks through NotInvalid down to True.
+        Transform fish = new GameObject("Fish").transform;
+        HLAssert.NotInvalid(fish, "fish position");
         Assert.Empty(Log);
-        HLAssert.True(false, "fish count positive");
-        Assert.Equal(new[] { "Error: fish count positive", "Warning: Debug.Break" }, Log);
+        fish.position = new Vector3(float.NaN, 0, 0);
+        HLAssert.NotInvalid(fish, "fish position");
+        Assert.Equal(new[] { "Error: fish position", "Warning: Debug.Break" }, Log);
     }
 
     [Fact]
