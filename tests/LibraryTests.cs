@@ -85,6 +85,32 @@ public class LibraryTests : SceneTest
         Assert.False(Logged("Exception:"));
     }
 
+    // The start's options reach the scene, show prints what the helpers changed, and a bad
+    // value prints the usage.
+    [Fact]
+    public void TheStartTakesItsScreenAndStoreAndRefusesABadValue()
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        Console.SetIn(new StringReader("wait 1\ncall GameSettings.RateGame\nshow Canvas/Item Selectors/Fish/Grid\nshow Background\n"));
+        string prefs = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+        try
+        {
+            Assert.Equal(0, Program.Main(new[] { "--prefs", prefs, "--server", SettingsServer.Url, "--store", "iOS", "--screen", "1080x2160" }));
+            Assert.Equal(2, Program.Main(new[] { "--platform", "Nope" }));
+        }
+        finally
+        {
+            Console.SetOut(console);
+            Directory.Delete(prefs, true);
+        }
+        Assert.Contains("Application.OpenURL: itms-apps://itunes.apple.com/app/galroza-learning/id1113097603", output.ToString());
+        Assert.Contains("Grid [active] at (0.00, 0.00, 0.00) cell (200.00, 200.00) spacing (-100.00, -100.00)", output.ToString());
+        Assert.Matches(@"Background \[active\] at \(0.00, 0.00, 0.00\) scale \(\d", output.ToString());
+        Assert.Contains("options: [--full]", output.ToString());
+    }
+
     // A fade ends exactly at its target: fully shown, then fully hidden.
     [Fact]
     public void FaderFadesAllTheWayToItsTarget()

@@ -106,12 +106,12 @@ public class ServiceTests : SceneTest
         OpenFishMenu();
         // Ads are ready 2 s after initialising: the video button keeps trying once a second.
         Press("Canvas/Menus/Fish/Free Version/Video");
-        Assert.Equal("True", TextAt("Canvas/Menus/Fish/Free Version/Loading"));
+        Assert.True(Find("Canvas/Menus/Fish/Free Version/Loading").activeSelf);
         Assert.False(Logged("Advertisement.Show: rewardedVideo"));
         Advertisement.FinishNextVideoForTest();
         Player.RunSeconds(2);
         Assert.Equal(1, CountLogged("Advertisement.Show: rewardedVideo -> Finished"));
-        Assert.Equal("False", TextAt("Canvas/Menus/Fish/Free Version/Loading"));
+        Assert.False(Find("Canvas/Menus/Fish/Free Version/Loading").activeSelf);
         Assert.True(Settings.IsGameUnlocked());
         Assert.Equal(4, Online.UnlockVideoTime.Value);
         AssertNear(DateTime.Now.AddHours(4), UnlockTime);
@@ -201,9 +201,13 @@ public class ServiceTests : SceneTest
         AssertNear(DateTime.Now.AddHours(6), UnlockTime);
         Assert.False(Settings.EnableRateReward.Value);
         Assert.True(Logged("Analytics: event RewardedRating / Complete Rate Reward"));
+        Assert.False(Find("Canvas/Menus/Fish/Free Version/Rate Reward").activeSelf);
+        Assert.False(Find("Canvas/Dialogues/Locked Menu/Rate Reward").activeSelf);
 
         Restart();
         Assert.False(Settings.EnableRateReward.Value);
+        Assert.False(Find("Canvas/Menus/Fish/Free Version/Rate Reward").activeSelf);
+        Assert.False(Find("Canvas/Dialogues/Locked Menu/Rate Reward").activeSelf);
     }
 
     [Fact]

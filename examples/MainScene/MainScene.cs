@@ -15,14 +15,15 @@ public static class MainScene
     static GameObject prefabs;
 
     /// <summary>
-    /// Loads the scene as the player would: built asleep, then woken.
+    /// Loads the scene as the player would: built asleep, then woken. The store is the one the
+    /// build is for.
     /// </summary>
-    public static void Load(bool freeVersion, string serverUrl)
+    public static void Load(bool freeVersion, string serverUrl, GameSettings.PlatformType store = GameSettings.PlatformType.Android)
     {
-        Player.LoadScene(() => Build(freeVersion, serverUrl));
+        Player.LoadScene(() => Build(freeVersion, serverUrl, store));
     }
 
-    static void Build(bool freeVersion, string serverUrl)
+    static void Build(bool freeVersion, string serverUrl, GameSettings.PlatformType store)
     {
         GameObject cameraObject = Make("Main Camera", null);
         cameraObject.tag = "MainCamera";
@@ -51,7 +52,7 @@ public static class MainScene
         game.AddComponent<Vibrator>();
         game.AddComponent<AudioSource>();
         settings.FreeVersion = freeVersion;
-        settings.Platform = GameSettings.PlatformType.Android;
+        settings.Platform = store;
         settings.audioClick = Clip("Click");
         settings.audioSelect = Clip("Select");
         settings.enableOnClassicBackground = new[] { classicBackground };
@@ -181,8 +182,8 @@ public static class MainScene
         Bind(MakeButton("Video", free.transform, null, ads.ShowRewardedAd).gameObject, settings, "WatchVideoString");
         Bind(MakeButton("Upgrade", free.transform, null, () => menuManager.ShowParentalGate(buyAction)).gameObject, purchaser, "UnlockPermanently");
         Bind(MakeButton("Remove Ads", free.transform, null, settings.OpenBuyRemoveAds).gameObject, purchaser, "RemoveAds");
-        MakeButton("Rate Reward", free.transform, null, settings.OpenRateReward);
-        Bind(Make("Loading", free.transform), ads, "LoadingRewarded");
+        Button rateReward = MakeButton("Rate Reward", free.transform, null, settings.OpenRateReward);
+        GameObject loading = Make("Loading", free.transform);
         Bind(Make("Unlocked Until", fishMenu.transform), settings, "UnlockUntilTime");
         // Shown only while online with ads on: an And node drives the video button's SetActive.
         GameObject binding = Make("Video Binding", fishMenu.transform);
@@ -215,8 +216,13 @@ public static class MainScene
         MakeLabel("Text", lockedMenu.transform, "LOCKED_TEXT");
         MakeButton("Video", lockedMenu.transform, null, ads.ShowRewardedAd);
         MakeButton("Buy", lockedMenu.transform, null, () => menuManager.ShowParentalGate(buyAction));
-        MakeButton("Rate Reward", lockedMenu.transform, null, settings.OpenRateReward);
+        Button lockedRateReward = MakeButton("Rate Reward", lockedMenu.transform, null, settings.OpenRateReward);
         MakeButton("Close", lockedMenu.transform, null, () => menuManager.ExitDialogue(false));
+        // Shown only while offered or loading; the binders sit on an object that stays active.
+        GameObject shown = Make("Shown Binding", canvas.transform);
+        Bind(shown, settings, "EnableRateReward", rateReward.gameObject, "SetActive");
+        Bind(shown, settings, "EnableRateReward", lockedRateReward.gameObject, "SetActive");
+        Bind(shown, ads, "LoadingRewarded", loading, "SetActive");
         ParentalGate parentalGate = gate.AddComponent<ParentalGate>();
         menuManager.ParentalGate = parentalGate;
         MakeLabel("Title", gate.transform, "PARENTAL_GATE");
@@ -319,10 +325,14 @@ public static class MainScene
 
     static void Bind(GameObject label, UnityEngine.Object source, string member)
     {
-        Text text = label.GetComponent<Text>() ?? label.AddComponent<Text>();
-        SimpleBinder binder = label.AddComponent<SimpleBinder>();
+        Bind(label, source, member, label.GetComponent<Text>() ?? label.AddComponent<Text>(), "text");
+    }
+
+    static void Bind(GameObject holder, UnityEngine.Object source, string member, UnityEngine.Object target, string targetMember)
+    {
+        SimpleBinder binder = holder.AddComponent<SimpleBinder>();
         binder.Source = new BindReference(source, member);
-        binder.Target.SetTarget(text, "text");
+        binder.Target.SetTarget(target, targetMember);
     }
 
     static ParentalGateAction GateAction(string name, ParentalGateAction.ActionType type, GameObject target)

@@ -14,12 +14,13 @@ using UnityEngine.UI;
 public static class Program
 {
     const string Usage = @"options: [--full] [--prefs DIR] [--server URL] [--platform NAME] [--test-language CODE]
+         [--screen WIDTHxHEIGHT] [--store Android|Amazon|iOS]
 commands, one a line:
   wait S                  run S seconds of frames
   press PATH              tap the Button (or Toggle) at PATH
   call TYPE.METHOD [ARG]  call a public method of the scene's TYPE component
   key NAME                release a key for a frame (Escape is Android's back)
-  touch X Y [X Y ...]     fingers at these screen points for a frame
+  touch X Y [X Y ...]     fingers at these screen points (pixels) for a frame
   click X Y               a mouse click (Fire1)
   tilt DEGREES            the device's roll, seen by the accelerometer
   orientation NAME        the device's orientation
@@ -32,27 +33,43 @@ commands, one a line:
         bool free = true;
         string prefs = Path.Combine(Environment.CurrentDirectory, "prefs");
         string server = "http://127.0.0.1:8080/";
-        string language = null;
-        for (int i = 0; i < args.Length; i++)
+        LanguageCode? language = null;
+        GameSettings.PlatformType store = GameSettings.PlatformType.Android;
+        try
         {
-            switch (args[i])
+            for (int i = 0; i < args.Length; i++)
             {
-                case "--full": free = false; break;
-                case "--prefs": prefs = args[++i]; break;
-                case "--server": server = args[++i].TrimEnd('/') + "/"; break;
-                case "--platform": Player.Platform = Enum.Parse<RuntimePlatform>(args[++i], true); break;
-                case "--test-language": language = args[++i]; break;
-                default: Console.WriteLine(Usage); return 2;
+                switch (args[i])
+                {
+                    case "--full": free = false; break;
+                    case "--prefs": prefs = args[++i]; break;
+                    case "--server": server = args[++i].TrimEnd('/') + "/"; break;
+                    case "--platform": Player.Platform = Option<RuntimePlatform>(args[++i]); break;
+                    case "--test-language": language = Option<LanguageCode>(args[++i]); break;
+                    case "--store": store = Option<GameSettings.PlatformType>(args[++i]); break;
+                    case "--screen":
+                        string[] size = args[++i].Split('x');
+                        if (size.Length != 2)
+                            throw new FormatException(args[i]);
+                        Player.SetScreen(int.Parse(size[0]), int.Parse(size[1]));
+                        break;
+                    default: throw new ArgumentException(args[i]);
+                }
             }
+        }
+        catch (SystemException)
+        {
+            Console.WriteLine(Usage);
+            return 2;
         }
 
         Player.SetPrefsFolder(prefs);
-        MainScene.Load(free, server);
+        MainScene.Load(free, server, store);
         if (language != null)
         {
             // GameSettings' inspector fields, read in its Start.
             GameSettings.Instance.enableTestLanguage = true;
-            GameSettings.Instance.testLanguage = Enum.Parse<LanguageCode>(language, true);
+            GameSettings.Instance.testLanguage = language.Value;
         }
         Player.Step();
 
@@ -124,6 +141,14 @@ commands, one a line:
         Player.Step();
     }
 
+    // A named value of the enum, any case; anything else is a bad option.
+    static T Option<T>(string text) where T : struct, Enum
+    {
+        if (!Enum.TryParse(text, true, out T value) || !Enum.IsDefined(value))
+            throw new ArgumentException(text);
+        return value;
+    }
+
     static float Number(string text)
     {
         return float.Parse(text, CultureInfo.InvariantCulture);
@@ -186,6 +211,8 @@ commands, one a line:
         text.Append(" at ").Append(go.transform.position);
         if (go.transform.rotation != Quaternion.identity)
             text.Append(" rotation ").Append(go.transform.eulerAngles);
+        if (go.transform.localScale != Vector3.one)
+            text.Append(" scale ").Append(go.transform.localScale);
         if (go.GetComponent<Text>() is Text label)
             text.Append(" text \"").Append(label.text).Append('"');
         if (go.GetComponent<Image>() is Image image)
@@ -199,7 +226,13 @@ commands, one a line:
         if (go.GetComponent<Toggle>() is Toggle toggle)
             text.Append(toggle.isOn ? " on" : " off");
         if (go.GetComponent<ParticleSystem>() is ParticleSystem particles)
+        {
             text.Append(" particles ").Append(particles.particleCount);
+            if (particles.particleCount > 0)
+                text.Append(" last emitted at ").Append(particles.emitted[particles.particleCount - 1].position);
+        }
+        if (go.GetComponent<GridLayoutGroup>() is GridLayoutGroup grid)
+            text.Append(" cell ").Append(grid.cellSize).Append(" spacing ").Append(grid.spacing);
         text.Append('\n');
         foreach (Transform child in go.transform)
             text.Append(Describe(child.gameObject, depth + 1));
