@@ -155,12 +155,21 @@ public class OnlineSettings : MonoSingleton<OnlineSettings>
 
         if (www.error == null)
         {
-            Processjson(www.text);
+            // A body that isn't JSON is a failed fetch too.
+            try
+            {
+                Processjson(www.text);
+            }
+            catch (System.ArgumentException e)
+            {
+                Debug.Log("ERROR: " + e.Message);
+            }
         }
         else
         {
             Debug.Log("ERROR: " + www.error);
         }
+        www.Dispose();
 
         // Check internet
         url = ConnectionCheckUrl;
@@ -176,6 +185,7 @@ public class OnlineSettings : MonoSingleton<OnlineSettings>
             InternetConnection.Value = false;
             Debug.Log("ERROR: " + www.error);
         }
+        www.Dispose();
     }
 
     // Co-Routine

@@ -313,6 +313,13 @@ public class ServiceTests : SceneTest
         Online.RetryCheckStatus();
         Player.RunSeconds(0.5f);
         Assert.True(Online.InternetConnection.Value);
+
+        // A body that isn't JSON fails the fetch alone; the check and the polling go on.
+        Online.SettingsUrl = SettingsServer.Url;
+        Online.ConnectionCheckUrl = "http://127.0.0.1:1/";
+        Player.RunSeconds(11);
+        Assert.Equal(4, Online.UnlockVideoTime.Value);
+        Assert.False(Online.InternetConnection.Value);
         Assert.False(Logged("Exception:"));
     }
 

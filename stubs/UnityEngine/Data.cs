@@ -57,10 +57,18 @@ namespace UnityEngine
 
         /// <summary>
         /// Fills the public fields that the JSON names; the others keep their initial values.
+        /// Text that isn't JSON throws ArgumentException, as Unity's parser does.
         /// </summary>
         public static T FromJson<T>(string json)
         {
-            return JsonSerializer.Deserialize<T>(json, options);
+            try
+            {
+                return JsonSerializer.Deserialize<T>(json, options);
+            }
+            catch (JsonException e)
+            {
+                throw new ArgumentException("JSON parse error: " + e.Message, e);
+            }
         }
 
     }
