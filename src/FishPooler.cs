@@ -32,6 +32,8 @@ public class FishPooler : MonoSingleton<FishPooler> {
 
     public void EndFish()
     {
+        // Stops a CreateFish still running, so no fish appears after the clear.
+        StopAllCoroutines();
         DestroyFish();
     }
 

@@ -258,6 +258,13 @@ namespace UnityEngine
             return coroutine;
         }
 
+        public void StopAllCoroutines()
+        {
+            foreach (Coroutine routine in Engine.coroutines)
+                if (ReferenceEquals(routine.owner, this))
+                    routine.done = true;
+        }
+
     }
 
     public class Transform : Component, IEnumerable
