@@ -263,6 +263,9 @@ public class LibraryTests : SceneTest
         string file = Path.GetTempFileName();
         File.WriteAllText(file, "abc");
         Assert.Equal("900150983CD24FB0D6963F7D28E17F72", CRCUtils.GenerateHashFromFile(file));
+        byte[] bytes = { 0xC3, 0xA9, 0xFF, 0x00, 0x0A };
+        File.WriteAllBytes(file, bytes);
+        Assert.Equal(CRCUtils.GenerateHashFromData(bytes), CRCUtils.GenerateHashFromFile(file));
         File.Delete(file);
     }
 
@@ -364,6 +367,22 @@ public class LibraryTests : SceneTest
         target.SetTarget(label, "text");
         target.SetValue(42);
         Assert.Equal("42", label.text);
+        target.SetTarget(null, "text");
+        Assert.False(target.IsSet);
+
+        // A null value reads as empty text; a listener follows a new target after its old one went.
+        ConstantValue first = store.gameObject.AddComponent<ConstantValue>();
+        ConstantValue second = store.gameObject.AddComponent<ConstantValue>();
+        Assert.Equal("", new BindReference(first, "nullOutput").GetValue<string>());
+        BindReference source = new BindReference(first, "IntOutput");
+        int changes = 0;
+        source.OnValueChanged += () => changes++;
+        source.StartListening();
+        UnityEngine.Object.Destroy(first);
+        Player.Step();
+        source.SetTarget(second, "IntOutput");
+        second.IntValue = 5;
+        Assert.Equal((1, 5), (changes, source.GetValue<int>()));
     }
 
     [Fact]

@@ -176,13 +176,15 @@ namespace Galroza.Utils
         public static string GenerateHashFromFile(string path)
         {
             string textToHash;
+            // Latin-1 maps each byte to one char and back, so every byte of the file is hashed.
+            Encoding latin1 = Encoding.GetEncoding("iso-8859-1");
 
-            using (StreamReader streamReader = new StreamReader(path))
+            using (StreamReader streamReader = new StreamReader(path, latin1, false))
             {
                 textToHash = streamReader.ReadToEnd();
             }
 
-            byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(textToHash);
+            byte[] inputBytes = latin1.GetBytes(textToHash);
 
             return GenerateHashFromData(inputBytes);
         }

@@ -211,8 +211,10 @@ namespace Galroza.UI.Binding {
             if(!listening) { return; }
             if(dataCached == false && IsSet) { CacheData(); }
             IBindable bindable = GetIBindable();
-            // listening is cleared only when a bindable was found to detach from.
-            if(bindable != null) { bindable.RemoveListener(ValueChangedHandler); listening = false; }
+            // A destroyed target leaves no bindable to detach from, but listening is cleared either
+            // way, so StartListening can attach to a new target.
+            if(bindable != null) { bindable.RemoveListener(ValueChangedHandler); }
+            listening = false;
         }
 
         /// <summary>
@@ -235,8 +237,8 @@ namespace Galroza.UI.Binding {
             else if(typeof(T) == typeof(string)) {
                 IBindable bindable = GetIBindable();
                 // This path is reached only when T is string and ValueType is not. It reports the
-                // value's ToString, or an empty string when no bindable resolves.
-                return (T)Convert.ChangeType((bindable == null) ? string.Empty : bindable.GetValue().ToString(), typeof(T));
+                // value's ToString, or an empty string when no bindable resolves or its value is null.
+                return (T)Convert.ChangeType((bindable == null) ? string.Empty : Convert.ToString(bindable.GetValue()), typeof(T));
             }
             // else, it can't convert to T, so it will throw; we should just return the unified bindable value
             else {

@@ -102,7 +102,8 @@ namespace Galroza.UI.Binding {
 			if (this.target != target || this.memberName != memberName) {
 				this.target = target;
 				this.memberName = memberName;
-				Cache();
+				if (IsSet)
+					Cache();
 			}
 		}
 

@@ -73,11 +73,11 @@ namespace Galroza.UI.Binding {
             if(fieldInfo != null) { return fieldInfo; }
             PropertyInfo propInfo = type.GetProperty(memberName, flags);
             if(propInfo != null) { return propInfo; }
-            // When a method is overloaded, whichever one GetMethods lists first is returned, and
-            // reflection does not guarantee that order.
+            // When a method is overloaded, the first one GetMethods lists that a getter or a setter
+            // can use is returned, and reflection does not guarantee that order.
             MethodInfo[] methodInfos = type.GetMethods(flags);
             foreach(var m in methodInfos) {
-                if(m.Name == memberName) {
+                if(m.Name == memberName && (UnderlyingGetType(m) != null || UnderlyingSetType(m) != null)) {
                     return m;
                 }
             }
