@@ -30,6 +30,8 @@ public class ParticlePooler : MonoSingleton<ParticlePooler>
 
     public void EndParticles()
     {
+        // Stops a CreateParticlePools still running, so no system appears after the clear.
+        StopAllCoroutines();
         DestroyParticles();
     }
 
