@@ -158,7 +158,7 @@ public class OnlineSettings : MonoSingleton<OnlineSettings>
             // A body that isn't JSON is a failed fetch too.
             try
             {
-                Processjson(www.text);
+                ProcessJson(www.text);
             }
             catch (System.ArgumentException e)
             {
@@ -205,7 +205,7 @@ public class OnlineSettings : MonoSingleton<OnlineSettings>
     /// A successful fetch replaces all seven values and persists them, so the next launch starts
     /// from them.
     /// </summary>
-    void Processjson(string jsonString)
+    void ProcessJson(string jsonString)
     {
         Settings playerInfo = JsonUtility.FromJson<Settings>(jsonString);
 

@@ -35,7 +35,7 @@ public class ParticlePlayer : MonoBehaviour
         this.particleCamera = particleCamera;
     }
 
-    public void EmitParticles2(Vector3 position)
+    public void EmitParticles(Vector3 position)
     {
         if (ps == null)
             return;

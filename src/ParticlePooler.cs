@@ -115,7 +115,7 @@ public class ParticlePooler : MonoSingleton<ParticlePooler>
                     {
                         Touch touch = Input.GetTouch(i);
 
-                        ps.EmitParticles2(touch.position);
+                        ps.EmitParticles(touch.position);
                     }
                 }
 

@@ -28,8 +28,8 @@ public class SelectItemCreator : MonoBehaviour {
 
     private IEnumerator SpawnItemIcons()
 	{
-		GameObject itemCountainer = itemSelect.ItemContainer;
-		int total = itemCountainer.transform.childCount;
+		GameObject itemContainer = itemSelect.ItemContainer;
+		int total = itemContainer.transform.childCount;
 		int max = System.Math.Min (maxItems, total);
 		bool freeVersion = MonoSingleton<GameSettings>.Instance.FreeVersion;
 		bool unlockItems = MonoSingleton<GameSettings>.Instance.IsGameUnlocked (false);

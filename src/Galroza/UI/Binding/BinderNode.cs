@@ -44,10 +44,10 @@ namespace Galroza.UI.Binding
     {
       if (Application.isPlaying && !this.listening)
       {
-        foreach (BindReference referece in this.bindReferences)
+        foreach (BindReference reference in this.bindReferences)
         {
-          referece.StartListening();
-          referece.OnValueChanged += this.Refresh;
+          reference.StartListening();
+          reference.OnValueChanged += this.Refresh;
         } //end foreach
         this.listening = true; 
       } //end if
@@ -60,10 +60,10 @@ namespace Galroza.UI.Binding
     {
       if (Application.isPlaying && this.listening)
       {
-        foreach (BindReference referece in this.bindReferences)
+        foreach (BindReference reference in this.bindReferences)
         {
-          referece.StopListening();
-          referece.OnValueChanged -= this.Refresh;
+          reference.StopListening();
+          reference.OnValueChanged -= this.Refresh;
         } //end foreach
         this.listening = false;
       } //end if
