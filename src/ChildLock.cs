@@ -2,8 +2,8 @@ using UnityEngine;
 
 public class ChildLock : MonoSingleton<ChildLock> 
 {
-	private AndroidJavaObject activityTemp;
-	AndroidJavaClass jc;
+	private AndroidJavaObject kioskActivity;
+	AndroidJavaClass kioskActivityClass;
 
 	public void Start()
 	{
@@ -11,8 +11,8 @@ public class ChildLock : MonoSingleton<ChildLock>
 
 		if (Application.platform == RuntimePlatform.Android)
 		{
-			jc = new AndroidJavaClass ("com.wroclawstudio.kioskmode.KioskActivity");
-			activityTemp = jc.GetStatic<AndroidJavaObject> ("context");
+			kioskActivityClass = new AndroidJavaClass ("com.wroclawstudio.kioskmode.KioskActivity");
+			kioskActivity = kioskActivityClass.GetStatic<AndroidJavaObject> ("context");
 
 		}
 #endif
@@ -35,10 +35,10 @@ public class ChildLock : MonoSingleton<ChildLock>
 		
 		if (Application.platform == RuntimePlatform.Android)
 		{
-			if (activityTemp == null) {
-				activityTemp = jc.GetStatic<AndroidJavaObject> ("context");
+			if (kioskActivity == null) {
+				kioskActivity = kioskActivityClass.GetStatic<AndroidJavaObject> ("context");
 			}
-				activityTemp.Call ("stopLock");
+				kioskActivity.Call ("stopLock");
 		}
 #endif
 
@@ -50,10 +50,10 @@ public class ChildLock : MonoSingleton<ChildLock>
 		
 		if (Application.platform == RuntimePlatform.Android)
 		{
-			if (activityTemp == null) {
-				activityTemp = jc.GetStatic<AndroidJavaObject> ("context");
+			if (kioskActivity == null) {
+				kioskActivity = kioskActivityClass.GetStatic<AndroidJavaObject> ("context");
 			}
-			activityTemp.Call ("startLock");
+			kioskActivity.Call ("startLock");
 		}
 #endif
 

@@ -21,9 +21,9 @@ public abstract class ItemSelect : MonoBehaviour {
 		selectedUI = new List<GameObject>();
 	}
 
-	public void SetDefault(GameObject defaultParticle)
+	public void SetDefault(GameObject defaultItem)
 	{
-		defaultItem = defaultParticle;
+		this.defaultItem = defaultItem;
 	}
 
 	public void SelectDefault()

@@ -42,12 +42,12 @@ public class ParentalGate : MonoBehaviour {
 		// Answer is drawn from minAnswer to maxAnswer inclusive, hence the +1.
 		answer = Random.Range (minAnswer, maxAnswer + 1);
 		
-		// firstSum lies from 1 to answer - 1, so both terms are at least 1; e.g. answer 12 gives 7
+		// firstTerm lies from 1 to answer - 1, so both terms are at least 1; e.g. answer 12 gives 7
 		// + 5.
-		int firstSum = Random.Range (1, answer);
-		int secondSum = answer - firstSum;
+		int firstTerm = Random.Range (1, answer);
+		int secondTerm = answer - firstTerm;
 		
-		QuestionText.text = firstSum + " + " + secondSum + " = ?";
+		QuestionText.text = firstTerm + " + " + secondTerm + " = ?";
 		
 		answers = new List<int> ();
 		answers.Add (answer);

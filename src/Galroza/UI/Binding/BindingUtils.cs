@@ -237,8 +237,8 @@ namespace Galroza.UI.Binding {
         /// IDictionary is returned as T.
         /// </summary>
         public static Type UnifiedBindableValueType(Type memberType) {
-            Type idKind;
-            return UnifiedBindableValueType(memberType, out idKind);
+            Type keyType;
+            return UnifiedBindableValueType(memberType, out keyType);
         }
 
         /// <summary>
