@@ -63,7 +63,7 @@ public class Ads : MonoSingleton<Ads>
 
         // Interstitials are also blocked until the launch count passes
         // DelayInterstitialsToMinAppLoads; e.g. a value of 3 blocks launches 0 to 3.
-        shouldBlockAd |= MonoSingleton<GameSettings>.Instance.GetLaunchCount() <= (int)MonoSingleton<OnlineSettings>.Instance.DelayInterstitialsToMinAppLoads;
+        shouldBlockAd |= MonoSingleton<GameSettings>.Instance.GetLaunchCount() <= MonoSingleton<OnlineSettings>.Instance.DelayInterstitialsToMinAppLoads;
 
 
         if (!shouldBlockAd && canShowAd && MonoSingleton<GameSettings>.Instance.EnableAds && isAdReady)

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// A scene's id is its index in scenes, and every entry needs a SceneId.
 /// </summary>
-public class SceneSettings : global::MonoSingleton<SceneSettings>
+public class SceneSettings : MonoSingleton<SceneSettings>
 {
     public GameObject[] scenes;
 

@@ -37,7 +37,7 @@ public class SelectItemCreator : MonoBehaviour {
 
         for (int i = 0; i < max; i++)
         {
-			GameObject item = GameObject.Instantiate(prefab) as GameObject;
+			GameObject item = GameObject.Instantiate(prefab);
 		
 			item.transform.SetParent(this.gameObject.transform);
 			item.name = i.ToString();
@@ -48,7 +48,7 @@ public class SelectItemCreator : MonoBehaviour {
 			// lockedItems matches index i + noOfFreeItems in the container.
 			if(freeVersion  && i >= noOfFreeItems)
 			{
-				locked = GameObject.Instantiate(freePrefab) as GameObject;
+				locked = GameObject.Instantiate(freePrefab);
 			
 				locked.transform.SetParent(this.gameObject.transform);
                 locked.name = i.ToString();

@@ -267,7 +267,7 @@ namespace Galroza.UI.Binding {
                 // when inherit is true.
                 return attr as T;
             }
-            return null as T;
+            return null;
         }
 
         /// <summary>
@@ -284,7 +284,7 @@ namespace Galroza.UI.Binding {
             foreach(object attr in type.GetCustomAttributes(typeof(T), inherit)) {
                 return attr as T;
             }
-            return null as T;
+            return null;
         }
 
         /// <summary>
