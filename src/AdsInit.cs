@@ -14,14 +14,10 @@ public class AdsInit : MonoBehaviour
 
     void Start()
     {
-        string gameId = null;
-
-        gameId = androidGameId;
-
         // Initialize is skipped when unsupported or already initialized.
         if (Advertisement.isSupported && !Advertisement.isInitialized)
         {
-            Advertisement.Initialize(gameId, testMode);
+            Advertisement.Initialize(androidGameId, testMode);
         }
     }
 }

@@ -121,10 +121,9 @@ public class FishAI3D : MonoBehaviour
 
         Rect r = new Rect(0, 0, Screen.width, Screen.height);
 
-        Vector3 tagetScreen = screenMoveTarget;
         // Picks a new random target within 0.5 world units of the target, or when the target's
         // screen point lies off screen.
-        if (Vector3.Distance(transform.position, worldMoveTarget) < 0.5f || r.Contains(new Vector2(tagetScreen.x, tagetScreen.y)) == false)
+        if (Vector3.Distance(transform.position, worldMoveTarget) < 0.5f || r.Contains(new Vector2(screenMoveTarget.x, screenMoveTarget.y)) == false)
         {
             SetRandomMoveTarget();
         }

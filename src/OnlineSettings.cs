@@ -149,8 +149,7 @@ public class OnlineSettings : MonoSingleton<OnlineSettings>
     /// </summary>
     IEnumerator CheckStatusOnce()
     {
-        string url = SettingsUrl;
-        WWW www = new WWW(url);
+        WWW www = new WWW(SettingsUrl);
         yield return www;
 
         if (www.error == null)
@@ -172,8 +171,7 @@ public class OnlineSettings : MonoSingleton<OnlineSettings>
         www.Dispose();
 
         // Check internet
-        url = ConnectionCheckUrl;
-        www = new WWW(url);
+        www = new WWW(ConnectionCheckUrl);
         yield return www;
 
         if (www.error == null)

@@ -11,9 +11,7 @@ public class ParticleOptions : MonoBehaviour
         {
             // The int Random.Range excludes the upper bound, so any of the five colours can be
             // picked, once at Start.
-            int j = Random.Range(0, colours.Length);
-            Color32 c = colours[j];
-            GetComponent<ParticleSystem>().startColor = c;
+            GetComponent<ParticleSystem>().startColor = colours[Random.Range(0, colours.Length)];
         }
     }
 }

@@ -49,7 +49,7 @@ public class ParticlePooler : MonoSingleton<ParticlePooler>
     {
         for (int i = 0; i < noOfSystems; i++)
         {
-            ParticlePlayer player = Instantiate(particlePrefab).GetComponent<ParticlePlayer>();
+            ParticlePlayer player = Instantiate(particlePrefab);
             player.SetCamera(particleCamera);
             
             player.transform.SetParent(poolContainer.transform);
@@ -68,10 +68,10 @@ public class ParticlePooler : MonoSingleton<ParticlePooler>
         // If any particles are ready send them
         for (int i = 0; i < particlePool.Count; i++)
         {
-            ParticlePlayer ps = particlePool[i];
-            if (!particlePool[i].IsPlaying())
+            ParticlePlayer player = particlePool[i];
+            if (!player.IsPlaying())
             {
-                return ps;
+                return player;
             }
         }
 
@@ -83,11 +83,11 @@ public class ParticlePooler : MonoSingleton<ParticlePooler>
         // Get which index to use based on the orientation
         //  3
         // 1 2
-        var obj = Input.deviceOrientation;
+        var orientation = Input.deviceOrientation;
 
         // Indexes by the DeviceOrientation value, so the pool needs more entries than the largest
         // value used.
-        return particlePool[(int)obj];
+        return particlePool[(int)orientation];
     }
     
     void Update()
@@ -101,9 +101,9 @@ public class ParticlePooler : MonoSingleton<ParticlePooler>
         if (Input.touchCount > 0)
         {
             // Every touch uses the first pooled system.
-            ParticlePlayer ps = particlePool[0];
+            ParticlePlayer player = particlePool[0];
 
-            if (ps != null)
+            if (player != null)
             {
 
                 // One burst per minTimeForInput across all touches. With 2 s, a held finger emits
@@ -115,7 +115,7 @@ public class ParticlePooler : MonoSingleton<ParticlePooler>
                     {
                         Touch touch = Input.GetTouch(i);
 
-                        ps.EmitParticles(touch.position);
+                        player.EmitParticles(touch.position);
                     }
                 }
 
@@ -125,7 +125,7 @@ public class ParticlePooler : MonoSingleton<ParticlePooler>
                     // One sound per touch on each sound tick, each at its own random pitch.
                     for (int i = 0; i < Input.touchCount; i++)
                     {
-                        ps.PlayParticleSound();
+                        player.PlayParticleSound();
                     }
                 }
             }
